@@ -51,7 +51,7 @@ namespace Export3dSolids
                 }
                 // Runs only when the .bak was removed, otherwise the result was already deleted
                 // and this branch is skipped.
-                if (_fileCanBeWritten)
+                if (_fileCanBeWritten && File.Exists(_resultDwgName))
                 {
                     File.Move(_resultDwgName, _backupName);
 
