@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -39,7 +40,7 @@ namespace Export3dSolids.Tests
         }
 
         /// <summary>
-        /// Starts the host on the drawing and returns what it printed.
+        /// Starts the host on the drawing, or with none when it is null, and returns what it printed.
         /// </summary>
         private static string Run(string drawing, params string[] commands)
         {
@@ -49,7 +50,7 @@ namespace Export3dSolids.Tests
             Console.SetOut(output);
             try
             {
-                Autodesk.AutoCAD.Program.Main(new[] { Plugin, "drawing.dwg" }.Concat(commands).ToArray());
+                Autodesk.AutoCAD.Program.Main(drawing == null ? new[] { Plugin } : new[] { Plugin, "drawing.dwg" }.Concat(commands).ToArray());
             }
             finally
             {
@@ -58,9 +59,26 @@ namespace Export3dSolids.Tests
             return output.ToString();
         }
 
+        /// <summary>
+        /// Sets or clears the immutable flag of a file, which keeps even root from deleting it.
+        /// </summary>
+        private static void SetImmutable(string file, string flag)
+        {
+            using (Process chattr = Process.Start("chattr", flag + " \"" + Path.GetFullPath(file) + "\""))
+            {
+                chattr.WaitForExit();
+                Assert.Equal(0, chattr.ExitCode);
+            }
+        }
+
         [Fact]
         public void LoadPicksTheLanguageRegistersAndTrustsTheFolderOnce()
         {
+            // Loaded at the host's start, before any drawing is open: no banner, but the folder is trusted.
+            Application.SetSystemVariable("TRUSTEDPATHS", "");
+            Assert.DoesNotContain("Fabrikam", Run(null));
+            Assert.Contains(Path.GetDirectoryName(Plugin) + "\\", Application.GetSystemVariable("TRUSTEDPATHS").ToString(), StringComparison.OrdinalIgnoreCase);
+
             string english = Run("");
             Assert.Contains("Export3dSolids -> Writes every 3D solid", english);
             Assert.DoesNotContain("Volumenkoerper", english);
@@ -99,13 +117,26 @@ namespace Export3dSolids.Tests
                 "BLOCK *Model_Space", "SOLID 0 1 1 1", "INSERT Frame 100 0 0 90", "INSERT Frame 0 50 0 0",
                 "BLOCK Frame", "SOLID 0 10 0 0", "SOLID Walls 20 0 0", "LINE 0 5 0 0", "INSERT Bolt 0 10 0 90",
                 "BLOCK Bolt", "SOLID 0 1 0 2");
-            string[] expected = { "BLOCK *Model_Space", "SOLID 0 100 10 0", "SOLID 0 10 50 0", "SOLID 0 89 0 2", "SOLID 0 0 61 2" };
+            string[] expected = { "BLOCK *Model_Space", "SOLID 0 1 1 1", "SOLID 0 100 10 0", "SOLID 0 10 50 0", "SOLID 0 89 0 2", "SOLID 0 0 61 2" };
 
             // The second export runs on the same open drawing, which the first must leave as it was.
             Run(drawing, "_Export3dSolids", "_Export3dSolids");
 
             Assert.Equal(expected, File.ReadAllLines(@"c:\Temp\result.dwg"));
             Assert.Equal(expected, File.ReadAllLines(@"c:\Temp\result.bak"));
+
+            // A backup that can't be deleted gives way to the old result: the new one is still written.
+            File.WriteAllText(@"c:\Temp\result.dwg", "old");
+            SetImmutable(@"c:\Temp\result.bak", "+i");
+            try
+            {
+                Run(drawing, "_Export3dSolids");
+            }
+            finally
+            {
+                SetImmutable(@"c:\Temp\result.bak", "-i");
+            }
+            Assert.Equal(expected, File.ReadAllLines(@"c:\Temp\result.dwg"));
         }
     }
 }

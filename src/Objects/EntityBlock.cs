@@ -102,6 +102,16 @@ namespace Export3dSolids.Objects
                 return true;
             }
             );
+            // Solids that stand directly in model space need no placement and are exported as they are.
+            using (BlockTableRecord _space = (BlockTableRecord)_tr.GetObject(_tr.GetObject(_current.EntityIds[0], OpenMode.ForRead).OwnerId, OpenMode.ForRead))
+            {
+                if (_space.Name.ToUpper() == BlockTableRecord.ModelSpace.ToUpper())
+                {
+                    _current.EntityIds.ForEach(delegate (ObjectId _eid) {
+                        _EntityIdsInModelSpace.Add(_eid);
+                    });
+                }
+            }
             // Removes the handled item even when it had no references and never reached model
             // space.
             this.Remove(_current);

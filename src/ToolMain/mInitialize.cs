@@ -56,17 +56,17 @@ namespace Export3dSolids.ToolMain
             _CommandsDisplayed.Add("-+-+-+-+-+-+-+-+-+-+-+-+-+-+-+-+");
 
             var _db = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase;
-            // Throws if no document is open when the assembly loads.
-            var _ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
+            // No document is open yet when the assembly loads at the host's start: the banner is then skipped.
+            var _ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Editor;
 
-            _ed.WriteMessage("\n" + "-+-+-+-+-+-+-+-+-+-+-+-+-+-+-+-+");
-            _ed.WriteMessage("\n" + _Company);
-            _ed.WriteMessage("\n" + _ApplicationNameDisplayed);
+            _ed?.WriteMessage("\n" + "-+-+-+-+-+-+-+-+-+-+-+-+-+-+-+-+");
+            _ed?.WriteMessage("\n" + _Company);
+            _ed?.WriteMessage("\n" + _ApplicationNameDisplayed);
             foreach (string _sCommand in _CommandsDisplayed)
             {
-                _ed.WriteMessage("\n" + _sCommand);
+                _ed?.WriteMessage("\n" + _sCommand);
             }
-            _ed.WriteMessage("\n" + "-+-+-+-+-+-+-+-+-+-+-+-+-+-+-+-+");
+            _ed?.WriteMessage("\n" + "-+-+-+-+-+-+-+-+-+-+-+-+-+-+-+-+");
 
             try
             {

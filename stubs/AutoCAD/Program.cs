@@ -15,13 +15,14 @@ namespace Autodesk.AutoCAD
     public static class Program
     {
         /// <summary>
-        /// acad.exe PLUGIN.dll DRAWING COMMAND...
+        /// acad.exe PLUGIN.dll [DRAWING COMMAND...]; without a drawing the plug-in loads as at the host's
+        /// start, before any document is open.
         /// </summary>
         public static int Main(string[] args)
         {
-            if (args.Length < 2)
+            if (args.Length < 1)
             {
-                Console.Error.WriteLine("usage: acad.exe PLUGIN.dll DRAWING COMMAND...");
+                Console.Error.WriteLine("usage: acad.exe PLUGIN.dll [DRAWING COMMAND...]");
                 return 2;
             }
             // The host's command line shows every character: where the locale's charset can't, it writes UTF-8.
@@ -31,8 +32,8 @@ namespace Autodesk.AutoCAD
             }
             // An installed host has its product root key under the current user.
             Registry.CurrentUser.CreateSubKey(HostApplicationServices.Current.MachineRegistryProductRootKey).Dispose();
-            HostApplicationServices.WorkingDatabase = Database.Open(args[1]);
-            Application.DocumentManager.MdiActiveDocument = new Document();
+            HostApplicationServices.WorkingDatabase = args.Length > 1 ? Database.Open(args[1]) : null;
+            Application.DocumentManager.MdiActiveDocument = args.Length > 1 ? new Document() : null;
 
             Assembly plugin = Assembly.LoadFrom(args[0]);
             IExtensionApplication app = (IExtensionApplication)Activator.CreateInstance(plugin.GetCustomAttribute<ExtensionApplicationAttribute>().Type);
