@@ -28,7 +28,7 @@ namespace Export3dSolids
         /// </summary>
         public static void CreateDemandLoadingEntries(string name, string path, List<string> globCmds, List<string> locCmds, List<string> groups, int flags, bool currentUser)
         {
-            RegistryKey hklm = currentUser ? Registry.CurrentUser : Registry.LocalMachine;
+            RegistryKey hive = currentUser ? Registry.CurrentUser : Registry.LocalMachine;
             string key = "";
             // The product root key property is looked up by reflection so one build works whether
             // the host exposes the per-user or only the machine property.
@@ -40,7 +40,7 @@ namespace Export3dSolids
             {
                 key = HostApplicationServices.Current.GetType().GetProperty("MachineRegistryProductRootKey").GetValue(HostApplicationServices.Current, null).ToString();
             }
-            RegistryKey rkey = hklm.OpenSubKey(key, true);
+            RegistryKey rkey = hive.OpenSubKey(key, true);
             using (rkey)
             {
                 RegistryKey akey = rkey.CreateSubKey("Applications");
@@ -98,7 +98,7 @@ namespace Export3dSolids
 
             try
             {
-                RegistryKey hklm = currentUser ? Registry.CurrentUser : Registry.LocalMachine;
+                RegistryKey hive = currentUser ? Registry.CurrentUser : Registry.LocalMachine;
                 string key = "";
                 if (HostApplicationServices.Current.GetType().GetProperty("RegistryProductRootKey") != null)
                 {
@@ -108,7 +108,7 @@ namespace Export3dSolids
                 {
                     key = HostApplicationServices.Current.GetType().GetProperty("MachineRegistryProductRootKey").GetValue(HostApplicationServices.Current, null).ToString();
                 }
-                RegistryKey rkey = hklm.OpenSubKey(key, true);
+                RegistryKey rkey = hive.OpenSubKey(key, true);
                 using (rkey)
                 {
 

@@ -71,9 +71,9 @@ namespace Export3dSolids
 
             using (Transaction _tr = _db.TransactionManager.StartTransaction())
             {
-                using (BlockTable _btr = (BlockTable)_tr.GetObject(_db.BlockTableId, OpenMode.ForRead))
+                using (BlockTable _bt = (BlockTable)_tr.GetObject(_db.BlockTableId, OpenMode.ForRead))
                 {
-                    foreach (ObjectId _btrId in _btr)
+                    foreach (ObjectId _btrId in _bt)
                     {
                         using (BlockTableRecord _btre = (BlockTableRecord)_tr.GetObject(_btrId, OpenMode.ForRead))
                         {

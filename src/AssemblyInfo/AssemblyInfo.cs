@@ -21,7 +21,7 @@ namespace Export3dSolids.AssemblyInfo
             {
                 ApplicationLocation += "\\";
             }
-            ApplicationFilenBaseName = fi.Name.Substring(0, fi.Name.Length - fi.Extension.Length);
+            ApplicationFileBaseName = fi.Name.Substring(0, fi.Name.Length - fi.Extension.Length);
 
             CommandsGlobal = new List<string>();
             CommandsLocal = new List<string>();

@@ -21,7 +21,7 @@ namespace Export3dSolids.ToolMain
         /// The localized name id is resolved through the resource manager when commands are listed.
         /// </summary>
         [CommandMethod("Export3dSolids", "_Export3dSolids", "cmdExport3dSolids", CommandFlags.Modal)]
-        public void cmdCommand()
+        public void EXPORT3DSOLIDS()
         {
             Tool.RunTool();
         }

@@ -19,7 +19,7 @@ namespace Export3dSolids.ToolMain
         protected const string _ApplicationNameDisplayed = "Export3dSolids - ... ";
         protected static string ApplicationName = "";
         protected static string ApplicationLocation = "";
-        protected static string ApplicationFilenBaseName = "";
+        protected static string ApplicationFileBaseName = "";
 
         protected static List<string> CommandsGlobal = new List<string>();
         protected static List<string> CommandsLocal = new List<string>();
@@ -43,13 +43,13 @@ namespace Export3dSolids.ToolMain
             new Export3dSolids.AssemblyInfo.AssemblyInfo();
             // Flag value 2 is passed unchanged as LOADCTRLS; the last argument writes under the
             // current user.
-            RegistryUpdate.CreateDemandLoadingEntries(ApplicationName, ApplicationLocation + ApplicationFilenBaseName + ".dll", CommandsGlobal, CommandsLocal, CommandGroups, 2, true);
+            RegistryUpdate.CreateDemandLoadingEntries(ApplicationName, ApplicationLocation + ApplicationFileBaseName + ".dll", CommandsGlobal, CommandsLocal, CommandGroups, 2, true);
 
-            Dictionary<string, string> _CommmandCollection = new Dictionary<string, string>();
+            Dictionary<string, string> _CommandCollection = new Dictionary<string, string>();
             // Dictionary.Add throws if both resource names come out equal.
-            _CommmandCollection.Add(commands.cmdExport3dSolids, commands.cmdExport3dSolids_Description);
-            _CommmandCollection.Add(commands.cmdExport3dSolidsUnregister, commands.cmdExport3dSolidsUnregister_Description);
-            foreach (KeyValuePair<string, string> _Command in _CommmandCollection)
+            _CommandCollection.Add(commands.cmdExport3dSolids, commands.cmdExport3dSolids_Description);
+            _CommandCollection.Add(commands.cmdExport3dSolidsUnregister, commands.cmdExport3dSolidsUnregister_Description);
+            foreach (KeyValuePair<string, string> _Command in _CommandCollection)
             {
                 _CommandsDisplayed.Add(_Command.Key + " -> " + _Command.Value);
             }
