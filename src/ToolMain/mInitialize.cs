@@ -33,7 +33,7 @@ namespace Export3dSolids.ToolMain
             // Falls back to a fixed release string when nothing else has set the version.
             if (_AutoCADVersion == "")
             {
-                _AutoCADVersion = "R23.000";
+                _AutoCADVersion = AutoCADversion.Version;
             }
 
             // Language must be chosen before reading the command resource strings below.
