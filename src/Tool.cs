@@ -65,7 +65,6 @@ namespace Export3dSolids
             }
             Database _db = HostApplicationServices.WorkingDatabase;
             
-             ObjectIdCollection _EntityIdsAll=new ObjectIdCollection();
             EntityBlocks _entityBlocks=new EntityBlocks();
             #endregion
 

@@ -55,7 +55,6 @@ namespace Export3dSolids.ToolMain
             }
             _CommandsDisplayed.Add("-+-+-+-+-+-+-+-+-+-+-+-+-+-+-+-+");
 
-            var _db = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase;
             // No document is open yet when the assembly loads at the host's start: the banner is then skipped.
             var _ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Editor;
 
